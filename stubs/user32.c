@@ -13,7 +13,7 @@ typedef struct { intptr_t handle, parent; const char *cls; int style, exStyle; }
 
 static Window windows[256];
 static int count, built;
-static intptr_t next = 0x1000, awareness;
+static intptr_t next = 0x1000;
 static char layout[64];
 
 static Window *find(intptr_t handle) {
@@ -106,6 +106,7 @@ int SetLayeredWindowAttributes(intptr_t handle, unsigned color, unsigned char al
 
 int SetWindowPos(intptr_t handle, intptr_t after, int x, int y, int width, int height, unsigned flags) { return window(handle) != NULL; }
 
-int SetProcessDpiAwarenessContext(intptr_t context) { awareness = context; return 1; }
+/* Nothing here scales by DPI, so both calls only succeed. */
+int SetProcessDpiAwarenessContext(intptr_t context) { return 1; }
 
-int SetProcessDPIAware(void) { awareness = -1; return 1; }
+int SetProcessDPIAware(void) { return 1; }
