@@ -29,9 +29,8 @@ static class Shared {
   }
 
   public static void LoadLanguage() {
-    // 3072 and 12288 are the TLS 1.2 and TLS 1.3 enum values; if the runtime rejects the combined
-    // flags, fall back to TLS 1.2 alone.
-    try { ServicePointManager.SecurityProtocol |= (SecurityProtocolType)(3072 | 12288); }
+    // If the runtime rejects the combined flags, fall back to TLS 1.2 alone.
+    try { ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12 | SecurityProtocolType.Tls13; }
     catch { ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12; }
     ServicePointManager.DefaultConnectionLimit = 16;
     using(Stream stream = typeof(Shared).Assembly.GetManifestResourceStream("languages.json"))
