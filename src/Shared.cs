@@ -125,16 +125,16 @@ static class Native {
   /// side effects.
   /// </summary>
   public static IntPtr DesktopParent() {
-    IntPtr program = FindWindow("Progman", null), result;
+    IntPtr progman = FindWindow("Progman", null), result;
     // Message 0x052C asks Progman to spawn a WorkerW behind the icons; the one-second timeout
     // keeps a hung shell from blocking startup.
-    SendMessageTimeout(program, 0x052C, new IntPtr(0xD), new IntPtr(1), 0, 1000, out result);
-    IconLayer = FindWindowEx(program, IntPtr.Zero, "SHELLDLL_DefView", null);
-    WorkerLayer = FindWindowEx(program, IntPtr.Zero, "WorkerW", null);
+    SendMessageTimeout(progman, 0x052C, new IntPtr(0xD), new IntPtr(1), 0, 1000, out result);
+    IconLayer = FindWindowEx(progman, IntPtr.Zero, "SHELLDLL_DefView", null);
+    WorkerLayer = FindWindowEx(progman, IntPtr.Zero, "WorkerW", null);
     // When both the icon view and a WorkerW sit directly under Progman, the wallpaper goes into
     // Progman itself between those two layers.
     RaisedDesktop = IconLayer != IntPtr.Zero && WorkerLayer != IntPtr.Zero;
-    if(RaisedDesktop) return program;
+    if(RaisedDesktop) return progman;
     IntPtr worker = IntPtr.Zero;
     EnumProc find = delegate(IntPtr window, IntPtr param) {
       IntPtr icons = FindWindowEx(window, IntPtr.Zero, "SHELLDLL_DefView", null);
@@ -146,11 +146,11 @@ static class Native {
     // create the WorkerW late.
     for(int attempt = 0; attempt < 3 && worker == IntPtr.Zero; attempt++) {
       EnumWindows(find, IntPtr.Zero);
-      if(worker == IntPtr.Zero) { SendMessageTimeout(program, 0x052C, IntPtr.Zero, IntPtr.Zero, 0, 1000, out result); Thread.Sleep(100); }
+      if(worker == IntPtr.Zero) { SendMessageTimeout(progman, 0x052C, IntPtr.Zero, IntPtr.Zero, 0, 1000, out result); Thread.Sleep(100); }
     }
     if(worker == IntPtr.Zero) worker = FindWindowEx(IntPtr.Zero, IntPtr.Zero, "WorkerW", null);
     // Last resort is Progman so the caller never gets a zero handle.
-    if(worker == IntPtr.Zero) worker = program;
+    if(worker == IntPtr.Zero) worker = progman;
     WorkerLayer = worker;
     return worker;
   }

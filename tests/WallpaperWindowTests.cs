@@ -9,11 +9,11 @@ public class WallpaperWindowTests {
   [InlineData("raised", true)]
   public void AttachPutsTheWindowBehindTheIcons(string layout, bool raised) {
     Environment.SetEnvironmentVariable("OBRIRIO_SHELL", layout);
-    IntPtr parent = Native.DesktopParent(), program = Native.FindWindow("Progman", null);
+    IntPtr parent = Native.DesktopParent(), progman = Native.FindWindow("Progman", null);
     Assert.Equal(raised, Native.RaisedDesktop);
-    if(raised) Assert.Equal(program, Native.GetParent(Native.WorkerLayer));
+    if(raised) Assert.Equal(progman, Native.GetParent(Native.WorkerLayer));
     else Assert.Equal(IntPtr.Zero, Native.GetParent(parent));
-    Assert.Equal(raised, parent == program);
+    Assert.Equal(raised, parent == progman);
     using(WallpaperWindow window = new WallpaperWindow(Screen.PrimaryScreen)) {
       window.Show();
       window.Attach(Screen.PrimaryScreen, parent);
